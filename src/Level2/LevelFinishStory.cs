@@ -137,8 +137,8 @@ namespace Level2
 
             var data = _datas[0];
             _datas.RemoveAt(0);
-            // dir is false only for DIR.RIGHT; every other direction gives true.
-            bool dir = _direction[0] == DIR.RIGHT ? false : true;
+            // dir is false only for Direction.Right; every other direction gives true.
+            bool dir = _direction[0] == Direction.Right ? false : true;
             _direction.RemoveAt(0);
 
             // 动画

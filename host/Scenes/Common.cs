@@ -1,0 +1,138 @@
+using System;
+using System.Linq;
+using BaseFrame;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.Kit;
+
+namespace Host
+{
+    /// <summary>
+    /// The parts every level scene has: the page with its particles, the canvas with its buttons,
+    /// tips, plates, second bar and text box, and the opening story.
+    /// </summary>
+    static class Common
+    {
+        public static readonly string[] Praise = { "Vo/good", "Vo/great", "Vo/well_done" };
+
+        public static T Page<T>() where T : GamePageManager
+        {
+            var page = Obj("LevelPageManager", null).AddComponent<T>();
+            page.praiseSounds = Praise;
+            Particle("leveldone");
+            Particle("tooldone_fullscreen");
+            Particle("tool_small");
+            return page;
+        }
+
+        public class CanvasParts
+        {
+            public GameObject Canvas;
+            public Transform[] Plates;
+            public Transform SecondIcons;
+            public Button CloseBtn;
+            public BottomText BottomText;
+        }
+
+        public static CanvasParts Canvas(int plateCount)
+        {
+            var canvas = UI("Canvas", null);
+            canvas.transform.localScale = new Vector3(0.01f, 0.01f, 1);
+            var t = canvas.transform;
+            Img(UI("HomeBtn", t, -450, 440), "btn_home");
+            Img(UI("StoreBtn", t, 350, 440), "btn_store");
+            Img(UI("MoreBtnInGame", t, 450, 440), "btn_more");
+            var handTip = UI("HandUITip", t, 0, 0, false);
+            Img(UI("Hand", handTip.transform), "hand");
+            Img(UI("HandClickTip", t, 0, 0, false), "hand_click");
+            var bottom = UI("Bottom_Anchor", t, 0, -384).transform;
+            var platesParent = UI("BottomPlates", bottom, 0, 90).transform;
+            var plates = Enumerable.Range(0, plateCount)
+                .Select(i => { var p = UI("Plate" + (i + 1), platesParent, 768, 0); Img(p, "plate"); return p.transform; })
+                .ToArray();
+            var bar = UI("SecondBar", bottom, 0, -284, false);
+            bar.AddComponent<SecondScrollView>();
+            var content = UI("Content", UI("Viewport", UI("ScrollBar", bar.transform).transform).transform);
+            ((RectTransform)content.transform).sizeDelta = new Vector2(0, 150);
+            var close = UI("CloseBtn", bar.transform, 450, 60, false);
+            Img(close, "btn_close");
+            var icons = UI("SecondIcons", bottom, 2000, 2000).transform;
+            var textBox = UI("BottomText", t, 0, -300);
+            var bottomText = textBox.AddComponent<BottomText>();
+            bottomText.headIcon = Img(UI("HeadIcon", textBox.transform, -400, 0), "head");
+            return new CanvasParts
+            {
+                Canvas = canvas,
+                Plates = plates,
+                SecondIcons = icons,
+                CloseBtn = close.AddComponent<Button>(),
+                BottomText = bottomText,
+            };
+        }
+
+        /// <summary>
+        /// A group of choice icons for the second bar, one toggle each; a name with a shop type
+        /// after a colon ("Purple:All_Content") is for sale.
+        /// </summary>
+        public static Transform Icons(Transform secondIcons, string groupName, params string[] icons)
+        {
+            var group = UI(groupName, secondIcons);
+            ((RectTransform)group.transform).sizeDelta = new Vector2(200 * icons.Length, 150);
+            group.AddComponent<HorizontalLayoutGroup>();
+            var toggleGroup = group.AddComponent<ToggleGroup>();
+            foreach (var entry in icons)
+            {
+                var parts = entry.Split(':');
+                var icon = UI(parts[0], group.transform);
+                Img(UI("Bg", icon.transform), "icon_bg");
+                Img(UI("Icon", icon.transform), parts[0]);
+                icon.AddComponent<Toggle>().group = toggleGroup;
+                var button = icon.AddComponent<ToolIconButton>();
+                button.id = EngineLoop.SceneName + "_" + groupName + "_" + parts[0];
+                if (parts.Length > 1)
+                {
+                    button.iapShopType = (IapPopUp.IapShopType)Enum.Parse(typeof(IapPopUp.IapShopType), parts[1]);
+                }
+            }
+
+            return group.transform;
+        }
+
+        public static SoundTimeLinePlayer.TimeLineData Line(string animation, string voice, string text,
+            string role, string interaction = "") =>
+            new SoundTimeLinePlayer.TimeLineData
+            {
+                animation = animation,
+                filePath = voice,
+                text = text,
+                role = role,
+                interaction = interaction,
+            };
+
+        /// <summary>
+        /// The opening story: its armature plays each line's animation; a line with an interaction
+        /// waits for a tap on that object.
+        /// </summary>
+        public static T Story<T>(Transform parent, BottomText bottomText, string armature,
+            params SoundTimeLinePlayer.TimeLineData[] lines) where T : LevelStoryBase
+        {
+            var go = Obj("StartStory", parent);
+            var story = go.AddComponent<T>();
+            story.bottomText = bottomText;
+            story.timeline = lines.ToList();
+            foreach (var role in lines.Select(l => l.role).Distinct())
+            {
+                story.headIconSprites[role] = Art("head_" + role);
+            }
+
+            Arm(Obj(armature, go.transform), lines.Select(l => l.animation).ToArray());
+            foreach (var line in lines.Where(l => l.interaction != string.Empty))
+            {
+                Target(Obj(line.interaction, go.transform, 0, 0.5f), false, 1f);
+                go.transform.Find(line.interaction).gameObject.AddComponent<SpriteTouch>();
+            }
+
+            return story;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// Registers one scene builder per scene with the engine.
+    /// </summary>
+    static class Scenes
+    {
+        public static void RegisterAll()
+        {
+            EngineLoop.RegisterScene("Level1", Level1Scene.Build);
+        }
+    }
+}
