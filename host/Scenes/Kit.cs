@@ -78,7 +78,7 @@ namespace Host
             var go = UI(name, plate, x, 0);
             Img(go, name);
             var drag = go.AddComponent<UGUIDrag>();
-            drag.triggerPos = UI("Trigger", go.transform).transform;
+            drag.triggerPos = go.transform;
             var collider = go.AddComponent<CircleCollider2D>();
             collider.isTrigger = true;
             collider.radius = 20;

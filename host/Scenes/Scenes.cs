@@ -10,6 +10,7 @@ namespace Host
         public static void RegisterAll()
         {
             EngineLoop.RegisterScene("Level1", Level1Scene.Build);
+            EngineLoop.RegisterScene("Level2", Level2Scene.Build);
         }
     }
 }
