@@ -15,11 +15,6 @@ namespace Host
     /// </summary>
     public class CommandReader
     {
-        public CommandReader()
-        {
-            Scenes.RegisterAll();
-        }
-
         public void Execute(string line)
         {
             var words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);

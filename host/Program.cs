@@ -23,6 +23,7 @@ namespace Host
                 }
             }
 
+            Scenes.RegisterAll();
             var reader = new CommandReader();
             reader.Execute("load " + scene);
             string line;

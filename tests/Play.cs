@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -16,6 +17,7 @@ namespace Tests
         public static string Start(string scene, int mapLevel = 1)
         {
             EngineLoop.Reset();
+            Scenes.RegisterAll();
             PluginManager.AnswerPaidForTests(false);
             BaseFrame.PresentPopupController.AllPresentGot = false;
             UnityEngine.Random.InitState(1);
@@ -36,7 +38,9 @@ namespace Tests
             return output.ToString();
         }
 
-        public static string Script(string name) =>
-            Commands(File.ReadAllLines(Path.Combine(System.AppContext.BaseDirectory, "plays", name)));
+        /// <summary>Runs a play script, or its lines before the first that starts with until.</summary>
+        public static string Script(string name, string until = null) =>
+            Commands(File.ReadAllLines(Path.Combine(System.AppContext.BaseDirectory, "plays", name))
+                .TakeWhile(line => until == null || !line.StartsWith(until)).ToArray());
     }
 }
