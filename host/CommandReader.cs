@@ -106,7 +106,7 @@ namespace Host
         /// Delivers an event to the enabled handlers of the object, or of its nearest parent that
         /// has one, as the engine's event system does.
         /// </summary>
-        static void Send<T>(GameObject go, Action<T> handle) where T : class
+        static bool Send<T>(GameObject go, Action<T> handle) where T : class
         {
             for (var t = go.transform; t != null; t = t.parent)
             {
@@ -121,19 +121,25 @@ namespace Host
                     EngineLoop.Guard(() => handle(handler));
                 }
 
-                return;
+                return true;
             }
+
+            return false;
         }
 
         static void Click(string path)
         {
             var go = Touchable(path);
             var data = new PointerEventData(go.transform.position);
-            Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            bool taken = Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             EngineLoop.Step();
-            Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
-            Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+            taken |= Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+            taken |= Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
             EngineLoop.Step();
+            if (!taken)
+            {
+                EngineLoop.Print("? nothing there takes a touch: " + path);
+            }
         }
 
         static void Drag(string toolPath, string targetPath, float hold)
@@ -191,6 +197,10 @@ namespace Host
             if (sprite != null && sprite.color.a < 1) shows += " alpha=" + sprite.color.a.ToString("0.##", CultureInfo.InvariantCulture);
             if (slot != null) shows += " slot=" + slot.displayIndex + (slot.color.a < 1 ? " alpha=" + slot.color.a.ToString("0.##", CultureInfo.InvariantCulture) : "");
             if (text != null) shows += " text=\"" + text.text + "\"";
+            if (image != null && (image.color.r < 1 || image.color.g < 1 || image.color.b < 1))
+                shows += " rgb=" + string.Join(",", new[] { image.color.r, image.color.g, image.color.b }.Select(c => c.ToString("0.##", CultureInfo.InvariantCulture)));
+            if (t.localEulerAngles.z > 0.01f) shows += " turned=" + t.localEulerAngles.z.ToString("0", CultureInfo.InvariantCulture);
+            if (t.localScale.x < 0) shows += " mirrored";
             EngineLoop.Print(new string(' ', depth * 2) + t.name + shows);
             foreach (Transform child in t)
             {

@@ -134,5 +134,60 @@ namespace Host
 
             return story;
         }
+
+        /// <summary>
+        /// A picture quiz (colour-blind or colour check), inactive: BG with a picture of three
+        /// frames, A with one answer button per frame in frame order, and its particle.
+        /// </summary>
+        public static T Quiz<T>(Transform parent, string name) where T : MonoBehaviour
+        {
+            var check = UI(name, parent, 0, 0, false);
+            var picture = UI("Picture", UI("BG", check.transform).transform);
+            Img(picture, name + "_0");
+            picture.AddComponent<DisplaySpriteFrames>().frames =
+                Enumerable.Range(0, 3).Select(i => Art(name + "_" + i)).ToArray();
+            var answers = UI("A", check.transform, 0, -250).transform;
+            for (int i = 0; i < 3; i++)
+            {
+                Img(UI("Answer" + i, answers, i * 250 - 250, 0), name + "_answer" + i).gameObject.AddComponent<Button>();
+            }
+
+            Particle("Particle", check.transform);
+            return check.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// The letter-E quiz, inactive: BG/A with the LEFT, RIGHT, UP, DOWN buttons in that order,
+        /// and BG/Question with nine black letters, turned and mirrored so that each direction
+        /// occurs.
+        /// </summary>
+        public static VisualAcuityCheck LetterQuiz(Transform parent)
+        {
+            var check = UI("VisualAcuityCheck", parent, 0, 0, false);
+            var bg = UI("BG", check.transform).transform;
+            var answers = UI("A", bg, 0, -250).transform;
+            foreach (var dir in new[] { "LEFT", "RIGHT", "UP", "DOWN" })
+            {
+                Img(UI(dir, answers, answers.childCount * 200 - 300, 0), "arrow_" + dir).gameObject.AddComponent<Button>();
+            }
+
+            var question = UI("Question", bg, 0, 100).transform;
+            for (int i = 0; i < 9; i++)
+            {
+                var letter = UI("E" + (i + 1), question, i * 100 - 400, 0);
+                Img(letter, "letter_E").color = Color.black;
+                switch (i % 4)
+                {
+                    case 0: letter.transform.localScale = new Vector3(-1, 1, 1); break;
+                    case 2: letter.transform.localEulerAngles = new Vector3(0, 0, 90); break;
+                    case 3: letter.transform.localEulerAngles = new Vector3(0, 0, 270); break;
+                }
+
+                letter.AddComponent<VisualLetterE>();
+            }
+
+            Particle("Particle", check.transform);
+            return check.AddComponent<VisualAcuityCheck>();
+        }
     }
 }
