@@ -201,6 +201,7 @@ namespace Host
                 shows += " rgb=" + string.Join(",", new[] { image.color.r, image.color.g, image.color.b }.Select(c => c.ToString("0.##", CultureInfo.InvariantCulture)));
             if (t.localEulerAngles.z > 0.01f) shows += " turned=" + t.localEulerAngles.z.ToString("0", CultureInfo.InvariantCulture);
             if (t.localScale.x < 0) shows += " mirrored";
+            if (t.localScale.x == 0) shows += " scale=0";
             EngineLoop.Print(new string(' ', depth * 2) + t.name + shows);
             foreach (Transform child in t)
             {

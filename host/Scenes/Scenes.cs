@@ -12,6 +12,7 @@ namespace Host
             EngineLoop.RegisterScene("Level1", Level1Scene.Build);
             EngineLoop.RegisterScene("Level2", Level2Scene.Build);
             EngineLoop.RegisterScene("Level3", Level3Scene.Build);
+            EngineLoop.RegisterScene("Level4", Level4Scene.Build);
         }
     }
 }

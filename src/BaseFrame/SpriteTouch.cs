@@ -5,7 +5,8 @@ using UnityEngine.EventSystems;
 namespace BaseFrame
 {
     /// <summary>
-    /// A tappable sprite in the game view, on the layers of layerMask.
+    /// A tappable sprite in the game view, on the layers of layerMask. A touch reaches it through
+    /// its collider, so not while that collider is switched off.
     /// </summary>
     public class SpriteTouch : MonoBehaviour, IPointerClickHandler
     {
@@ -14,7 +15,11 @@ namespace BaseFrame
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            onClick.Invoke();
+            var hit = GetComponent<Collider2D>();
+            if (hit == null || hit.enabled)
+            {
+                onClick.Invoke();
+            }
         }
     }
 }
