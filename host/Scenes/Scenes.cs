@@ -13,6 +13,7 @@ namespace Host
             EngineLoop.RegisterScene("Level2", Level2Scene.Build);
             EngineLoop.RegisterScene("Level3", Level3Scene.Build);
             EngineLoop.RegisterScene("Level4", Level4Scene.Build);
+            EngineLoop.RegisterScene("Level5", Level5Scene.Build);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace BaseFrame
     {
         public UnityEvent OnTouchDown = new UnityEvent();
 
-        bool _touchEnable;
+        bool _touchEnable = true;
 
         public void SetTouchEnable(bool enable)
         {
