@@ -98,6 +98,17 @@ namespace Host
             return group.transform;
         }
 
+        public static readonly string[] SyringeClips = Enumerable.Range(0, 12).Select(i => "syringe" + i).ToArray();
+
+        /// <summary>A syringe whose armature plays its later clips on the taps on its plunger.</summary>
+        public static CollisionTriggerTool Syringe(Transform plate, string name, float x, Collider2D target)
+        {
+            var tool = Tool(plate, name, x, target);
+            Arm(UI("Syringe", tool.transform), SyringeClips);
+            UI("Plunger", tool.transform, 0, 40).AddComponent<TouchTool>();
+            return tool;
+        }
+
         public static SoundTimeLinePlayer.TimeLineData Line(string animation, string voice, string text,
             string role, string interaction = "") =>
             new SoundTimeLinePlayer.TimeLineData

@@ -15,7 +15,6 @@ namespace Host
     static class Level1Scene
     {
         static readonly string[] EyeColours = { "Blue", "Green", "Brown", "Purple" };
-        static readonly string[] SyringeClips = Enumerable.Range(0, 12).Select(i => "syringe" + i).ToArray();
 
         public static void Build()
         {
@@ -129,7 +128,7 @@ namespace Host
             band.onHover.AddListener(game.OnTool1Hover);
             band.onDragStart.AddListener(_ => game.OnDragStartEvent());
             band.onDragEnd.AddListener(_ => game.OnDragEndEvent());
-            Syringe(p[0], "tool2", injectTarget).onHover.AddListener(game.OnTool2Hover);
+            Syringe(p[0], "tool2", 0, injectTarget).onHover.AddListener(game.OnTool2Hover);
             Tool(p[0], "tool3", 250, clipTarget).onHover.AddListener(game.OnTool3Hover);
             var joystick = UI("joystick", p[0], 350, 0);
             Arm(joystick, "2move");
@@ -157,7 +156,7 @@ namespace Host
             Arm(UI("Bottle", drops.transform), "2use");
             drops.onHover.AddListener(game.OnTool9Hover);
 
-            Syringe(p[3], "tool10", injectTarget2).onHover.AddListener(game.OnTool10Hover);
+            Syringe(p[3], "tool10", -250, injectTarget2).onHover.AddListener(game.OnTool10Hover);
             var handle = Tool(p[3], "tool11", 0, handleTarget);
             Arm(UI("Handle", handle.transform), "3use");
             handle.onHover.AddListener(game.OnTool11Hover);
@@ -165,15 +164,6 @@ namespace Host
             Arm(UI("Can", spray.transform), "3use");
             Particle("Spray", spray.transform);
             spray.onHover.AddListener(game.OnTool12Hover);
-        }
-
-        /// <summary>A syringe: its armature plays clip 7 to 11 on the taps on its plunger.</summary>
-        static CollisionTriggerTool Syringe(Transform plate, string name, Collider2D target)
-        {
-            var tool = Tool(plate, name, name == "tool2" ? 0 : -250, target);
-            Arm(UI("Syringe", tool.transform), SyringeClips);
-            UI("Plunger", tool.transform, 0, 40).AddComponent<TouchTool>();
-            return tool;
         }
     }
 }

@@ -15,7 +15,6 @@ namespace Host
     static class Level5Scene
     {
         static readonly string[] EyeColours = { "Blue", "Green", "Brown" };
-        static readonly string[] SyringeClips = Enumerable.Range(0, 12).Select(i => "syringe" + i).ToArray();
 
         public static void Build()
         {
@@ -89,10 +88,7 @@ namespace Host
                 Line("3story", "Vo/92", "We will give you a brand new eye!", "doctor"));
 
             var p = parts.Plates;
-            var syringe = Tool(p[0], "tool1", -250, injectTarget);
-            Arm(UI("Syringe", syringe.transform), SyringeClips);
-            UI("Plunger", syringe.transform, 0, 40).AddComponent<TouchTool>();
-            syringe.onHover.AddListener(game.OnTool1Hover);
+            Syringe(p[0], "tool1", -250, injectTarget).onHover.AddListener(game.OnTool1Hover);
             var scalpel = Tool(p[0], "tool2", 0, cutTarget);
             var blade = UI("Blade", scalpel.transform);
             Img(blade, "blade").raycastTarget = false;

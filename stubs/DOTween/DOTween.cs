@@ -241,80 +241,62 @@ namespace DG.Tweening
 
         static float Lerp(float a, float b, float k) => a + (b - a) * k;
 
-        public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) =>
-            Make(t, duration, tw =>
+        /// <summary>A tween of one float read and written through get and set.</summary>
+        static Tweener Float(object target, float duration, float endValue, Func<float> get, Action<float> set) =>
+            Make(target, duration, tw =>
             {
-                var s = t.position;
+                var s = get();
                 var e = tw.isRelative ? s + endValue : endValue;
-                return k => t.position = Vector3.LerpUnclamped(s, e, k);
+                return k => set(Lerp(s, e, k));
             });
+
+        /// <summary>A tween of one vector read and written through get and set.</summary>
+        static Tweener Vector(object target, float duration, Vector3 endValue, Func<Vector3> get, Action<Vector3> set) =>
+            Make(target, duration, tw =>
+            {
+                var s = get();
+                var e = tw.isRelative ? s + endValue : endValue;
+                return k => set(Vector3.LerpUnclamped(s, e, k));
+            });
+
+        public static Tweener DOMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) =>
+            Vector(t, duration, endValue, () => t.position, v => t.position = v);
 
         public static Tweener DOMoveX(this Transform t, float endValue, float duration, bool snapping = false) =>
-            Make(t, duration, tw =>
-            {
-                var s = t.position.x;
-                var e = tw.isRelative ? s + endValue : endValue;
-                return k => { var p = t.position; p.x = Lerp(s, e, k); t.position = p; };
-            });
+            Float(t, duration, endValue, () => t.position.x, x => { var p = t.position; p.x = x; t.position = p; });
 
         public static Tweener DOMoveY(this Transform t, float endValue, float duration, bool snapping = false) =>
-            Make(t, duration, tw =>
-            {
-                var s = t.position.y;
-                var e = tw.isRelative ? s + endValue : endValue;
-                return k => { var p = t.position; p.y = Lerp(s, e, k); t.position = p; };
-            });
+            Float(t, duration, endValue, () => t.position.y, y => { var p = t.position; p.y = y; t.position = p; });
 
         public static Tweener DOLocalMove(this Transform t, Vector3 endValue, float duration, bool snapping = false) =>
-            Make(t, duration, tw =>
-            {
-                var s = t.localPosition;
-                var e = tw.isRelative ? s + endValue : endValue;
-                return k => t.localPosition = Vector3.LerpUnclamped(s, e, k);
-            });
+            Vector(t, duration, endValue, () => t.localPosition, v => t.localPosition = v);
 
         public static Tweener DOLocalMoveX(this Transform t, float endValue, float duration, bool snapping = false) =>
-            Make(t, duration, tw =>
-            {
-                var s = t.localPosition.x;
-                var e = tw.isRelative ? s + endValue : endValue;
-                return k => { var p = t.localPosition; p.x = Lerp(s, e, k); t.localPosition = p; };
-            });
+            Float(t, duration, endValue, () => t.localPosition.x, x => { var p = t.localPosition; p.x = x; t.localPosition = p; });
 
         public static Tweener DOLocalMoveY(this Transform t, float endValue, float duration, bool snapping = false) =>
-            Make(t, duration, tw =>
-            {
-                var s = t.localPosition.y;
-                var e = tw.isRelative ? s + endValue : endValue;
-                return k => { var p = t.localPosition; p.y = Lerp(s, e, k); t.localPosition = p; };
-            });
+            Float(t, duration, endValue, () => t.localPosition.y, y => { var p = t.localPosition; p.y = y; t.localPosition = p; });
 
         public static Tweener DOScale(this Transform t, Vector3 endValue, float duration) =>
-            Make(t, duration, tw =>
-            {
-                var s = t.localScale;
-                var e = tw.isRelative ? s + endValue : endValue;
-                return k => t.localScale = Vector3.LerpUnclamped(s, e, k);
-            });
+            Vector(t, duration, endValue, () => t.localScale, v => t.localScale = v);
 
         public static Tweener DOScale(this Transform t, float endValue, float duration) =>
             t.DOScale(Vector3.one * endValue, duration);
 
-        public static Tweener DORotate(this Transform t, Vector3 endValue, float duration) =>
+        /// <summary>A turn about z, the shorter way round unless relative.</summary>
+        static Tweener Angle(Transform t, float duration, float endValue, Func<float> get, Action<float> set) =>
             Make(t, duration, tw =>
             {
-                var s = t.eulerAngles.z;
-                var e = tw.isRelative ? s + endValue.z : s + Mathf.DeltaAngle(s, endValue.z);
-                return k => t.eulerAngles = new Vector3(0, 0, Lerp(s, e, k));
+                var s = get();
+                var e = tw.isRelative ? s + endValue : s + Mathf.DeltaAngle(s, endValue);
+                return k => set(Lerp(s, e, k));
             });
 
+        public static Tweener DORotate(this Transform t, Vector3 endValue, float duration) =>
+            Angle(t, duration, endValue.z, () => t.eulerAngles.z, z => t.eulerAngles = new Vector3(0, 0, z));
+
         public static Tweener DOLocalRotate(this Transform t, Vector3 endValue, float duration) =>
-            Make(t, duration, tw =>
-            {
-                var s = t.localEulerAngles.z;
-                var e = tw.isRelative ? s + endValue.z : s + Mathf.DeltaAngle(s, endValue.z);
-                return k => t.localEulerAngles = new Vector3(0, 0, Lerp(s, e, k));
-            });
+            Angle(t, duration, endValue.z, () => t.localEulerAngles.z, z => t.localEulerAngles = new Vector3(0, 0, z));
 
         public static Tweener DOJump(this Transform t, Vector3 endValue, float jumpPower, int numJumps, float duration, bool snapping = false) =>
             Make(t, duration, tw =>
@@ -345,36 +327,16 @@ namespace DG.Tweening
             }).SetEase(Ease.Linear);
 
         public static Tweener DOAnchorPosX(this RectTransform t, float endValue, float duration, bool snapping = false) =>
-            Make(t, duration, tw =>
-            {
-                var s = t.anchoredPosition.x;
-                var e = tw.isRelative ? s + endValue : endValue;
-                return k => { var p = t.anchoredPosition; p.x = Lerp(s, e, k); t.anchoredPosition = p; };
-            });
+            Float(t, duration, endValue, () => t.anchoredPosition.x, x => { var p = t.anchoredPosition; p.x = x; t.anchoredPosition = p; });
 
         public static Tweener DOAnchorPosY(this RectTransform t, float endValue, float duration, bool snapping = false) =>
-            Make(t, duration, tw =>
-            {
-                var s = t.anchoredPosition.y;
-                var e = tw.isRelative ? s + endValue : endValue;
-                return k => { var p = t.anchoredPosition; p.y = Lerp(s, e, k); t.anchoredPosition = p; };
-            });
+            Float(t, duration, endValue, () => t.anchoredPosition.y, y => { var p = t.anchoredPosition; p.y = y; t.anchoredPosition = p; });
 
         public static Tweener DOFade(this Graphic g, float endValue, float duration) =>
-            Make(g, duration, tw =>
-            {
-                var s = g.color.a;
-                var e = tw.isRelative ? s + endValue : endValue;
-                return k => { var c = g.color; c.a = Lerp(s, e, k); g.color = c; };
-            });
+            Float(g, duration, endValue, () => g.color.a, a => { var c = g.color; c.a = a; g.color = c; });
 
         public static Tweener DOFade(this SpriteRenderer r, float endValue, float duration) =>
-            Make(r, duration, tw =>
-            {
-                var s = r.color.a;
-                var e = tw.isRelative ? s + endValue : endValue;
-                return k => { var c = r.color; c.a = Lerp(s, e, k); r.color = c; };
-            });
+            Float(r, duration, endValue, () => r.color.a, a => { var c = r.color; c.a = a; r.color = c; });
 
         public static Tweener DOColor(this Graphic g, Color endValue, float duration) =>
             Make(g, duration, tw =>
