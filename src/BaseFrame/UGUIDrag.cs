@@ -5,8 +5,8 @@ using UnityEngine;
 namespace BaseFrame
 {
     /// <summary>
-    /// Moves its object with the pointer while dragged, and takes it back to where it started.
-    /// triggerPos is the point of the tool that works on a target.
+    /// Moves its object with the pointer while dragged, and takes it back to where it started;
+    /// going back ends the drag. triggerPos is the point of the tool that works on a target.
     /// </summary>
     public class UGUIDrag : MonoBehaviour
     {

@@ -44,7 +44,7 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            foreach (var root in EngineLoop.Roots())
+            foreach (var root in EngineLoop.RootObjects)
                 foreach (var c in root.GetComponentsInChildren<Component>())
                     if (c is T t) return t;
             return null;
@@ -144,7 +144,7 @@ namespace UnityEngine
             if (name.Contains("/"))
             {
                 var parts = name.TrimStart('/').Split(new[] { '/' }, 2);
-                foreach (var root in EngineLoop.Roots())
+                foreach (var root in EngineLoop.RootObjects)
                 {
                     if (root.name != parts[0]) continue;
                     var t = root.transform.Find(parts[1]);
@@ -152,7 +152,7 @@ namespace UnityEngine
                 }
                 return null;
             }
-            foreach (var root in EngineLoop.Roots())
+            foreach (var root in EngineLoop.RootObjects)
             {
                 var found = FindActive(root, name);
                 if (found != null) return found;

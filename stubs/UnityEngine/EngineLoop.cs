@@ -52,8 +52,7 @@ namespace UnityEngine
 
         internal static event Action TweenReset;
 
-        internal static IEnumerable<GameObject> Roots() => roots.Where(r => !r.destroyed).ToList();
-        public static IEnumerable<GameObject> RootObjects => Roots();
+        public static IEnumerable<GameObject> RootObjects => roots.Where(r => !r.destroyed).ToList();
         internal static void AddRoot(GameObject go) { if (!roots.Contains(go)) roots.Add(go); }
         internal static void RemoveRoot(GameObject go) => roots.Remove(go);
 
