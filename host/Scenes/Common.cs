@@ -139,8 +139,7 @@ namespace Host
             Arm(Obj(armature, go.transform), lines.Select(l => l.animation).ToArray());
             foreach (var line in lines.Where(l => l.interaction != string.Empty))
             {
-                Target(Obj(line.interaction, go.transform, 0, 0.5f), false, 1f);
-                go.transform.Find(line.interaction).gameObject.AddComponent<SpriteTouch>();
+                Target(Obj(line.interaction, go.transform, 0, 0.5f), false, 1f).gameObject.AddComponent<SpriteTouch>();
             }
 
             return story;

@@ -13,18 +13,14 @@ namespace Host
     /// </summary>
     static class Kit
     {
-        public static GameObject Obj(string name, Transform parent, float x = 0, float y = 0, bool active = true)
-        {
-            var go = new GameObject(name);
-            if (parent != null) go.transform.SetParent(parent, false);
-            go.transform.localPosition = new Vector3(x, y, 0);
-            go.SetActive(active);
-            return go;
-        }
+        public static GameObject Obj(string name, Transform parent, float x = 0, float y = 0, bool active = true) =>
+            Place(new GameObject(name), parent, x, y, active);
 
-        public static GameObject UI(string name, Transform parent, float x = 0, float y = 0, bool active = true)
+        public static GameObject UI(string name, Transform parent, float x = 0, float y = 0, bool active = true) =>
+            Place(new GameObject(name, typeof(RectTransform)), parent, x, y, active);
+
+        static GameObject Place(GameObject go, Transform parent, float x, float y, bool active)
         {
-            var go = new GameObject(name, typeof(RectTransform));
             if (parent != null) go.transform.SetParent(parent, false);
             go.transform.localPosition = new Vector3(x, y, 0);
             go.SetActive(active);
