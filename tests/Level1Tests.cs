@@ -13,6 +13,9 @@ namespace Tests
             var output = Play.Script("level1.txt");
 
             Assert.Contains("log: text: Tap mom to take her to the eye doctor.", output);
+            Assert.Contains("? not touchable: Canvas/Bottom_Anchor/BottomPlates/Plate3/tool7", output);
+            var outOfTurn = output.Substring(output.IndexOf("> drag Canvas/Bottom_Anchor/BottomPlates/Plate1/tool2"));
+            Assert.StartsWith("> drag Canvas/Bottom_Anchor/BottomPlates/Plate1/tool2 GameView/container/mom/InjectTarget\n> ", outOfTurn);
             Assert.Contains("anim eye: 1standby", output);
             Assert.Contains("anim mom: 11stabdby_zb_human", output);
             Assert.Contains("sound: UI/all_done", output);

@@ -84,11 +84,19 @@ namespace Tests
         }
 
         [Fact]
-        public void AfterALevelThePresentPopupShowsUnlessAllPresentsAreGot()
+        public void AfterALevelTheMapLoadsInsteadOfThePresentPopupWhenAllPresentsAreGotOrAllIsBought()
         {
             Play.Start("Level1");
             PresentPopupController.AllPresentGot = true;
             var output = Play.Script("level1.txt") + Play.Commands("wait 2");
+            Assert.DoesNotContain("Show popup: PresentPopup", output);
+            Assert.Contains("scene: MapPage (not part of this project)", output);
+
+            Play.Start("Level1");
+            PluginManager.AnswerPaidForTests(true);
+            BasePopUp.Show<IapPopUp>("IapPopUp").shopType = IapPopUp.IapShopType.All_Content;
+            output = Play.Commands("click IapPopUp") + Play.Script("level1.txt") + Play.Commands("wait 2");
+            Assert.Contains("purchase All_Content: paid", output);
             Assert.DoesNotContain("Show popup: PresentPopup", output);
             Assert.Contains("scene: MapPage (not part of this project)", output);
         }
