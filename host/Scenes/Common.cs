@@ -109,6 +109,15 @@ namespace Host
             return tool;
         }
 
+        /// <summary>A spray can: its armature plays "3use" while its particle sprays.</summary>
+        public static CollisionTriggerTool Spray(Transform plate, string name, float x, Collider2D target)
+        {
+            var tool = Tool(plate, name, x, target);
+            Arm(UI("Can", tool.transform), "3use");
+            Particle("Spray", tool.transform);
+            return tool;
+        }
+
         public static SoundTimeLinePlayer.TimeLineData Line(string animation, string voice, string text,
             string role, string interaction = "") =>
             new SoundTimeLinePlayer.TimeLineData

@@ -160,10 +160,7 @@ namespace Host
             var handle = Tool(p[3], "tool11", 0, handleTarget);
             Arm(UI("Handle", handle.transform), "3use");
             handle.onHover.AddListener(game.OnTool11Hover);
-            var spray = Tool(p[3], "tool12", 250, sprayTarget);
-            Arm(UI("Can", spray.transform), "3use");
-            Particle("Spray", spray.transform);
-            spray.onHover.AddListener(game.OnTool12Hover);
+            Spray(p[3], "tool12", 250, sprayTarget).onHover.AddListener(game.OnTool12Hover);
         }
     }
 }

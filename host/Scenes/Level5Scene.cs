@@ -116,10 +116,7 @@ namespace Host
             var cream = Tool(p[2], "tool8", 0, creamTarget);
             Arm(UI("Tube", cream.transform), "3use");
             cream.onHover.AddListener(game.OnTool8Hover);
-            var spray = Tool(p[2], "tool9", 250, sprayTarget);
-            Arm(UI("Can", spray.transform), "3use");
-            Particle("Spray", spray.transform);
-            spray.onHover.AddListener(game.OnTool9Hover);
+            Spray(p[2], "tool9", 250, sprayTarget).onHover.AddListener(game.OnTool9Hover);
         }
     }
 }
