@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using BaseFrame;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -36,6 +37,18 @@ namespace Tests
             }
 
             return output.ToString();
+        }
+
+        /// <summary>
+        /// Gives a tool a second target beside its first, at target + "2" under the same parent,
+        /// as a scene may give a tool several.
+        /// </summary>
+        public static void AddSecondTarget(string tool, string target)
+        {
+            var first = GameObject.Find(target).transform;
+            var second = Kit.Target(Kit.Obj(first.name + "2", first.parent, first.localPosition.x + 1f, first.localPosition.y));
+            var trigger = GameObject.Find(tool).GetComponent<CollisionTriggerTool>();
+            trigger.colliders = trigger.colliders.Append(second).ToArray();
         }
 
         /// <summary>Runs a play script, or its lines before the first that starts with until.</summary>

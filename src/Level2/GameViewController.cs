@@ -206,8 +206,8 @@ namespace Level2
             Vector3 originPos = target.position - tool.drager.triggerPos.transform.position;
             Slot displaySlot = target.parent.GetComponent<Slot>();
             TouchTool touchTool = tool.GetComponent<TouchTool>();
-            // A new listener is added for every target the syringe reaches, while earlier
-            // listeners stay attached.
+            // The listener of an earlier target is dropped, so each tap runs this target's alone.
+            touchTool.OnTouchDown.RemoveAllListeners();
             touchTool.OnTouchDown.AddListener(() =>
            {
                touchTool.SetTouchEnable(false);
@@ -430,13 +430,17 @@ namespace Level2
 
             Armature anim = tool.GetComponentInChildren<Armature>();
             // isPlaying is shared with the scalpel step, which clears it when that step ends; here
-            // it keeps the block layer and sound from starting on repeat hovers.
+            // it keeps the block layer, sound and stitching sequence from starting on repeat hovers.
             if (!isPlaying)
             {
                 // Input stays blocked through the stitching sequence until the chart has slid in
                 // and BlockLayer.Remove runs.
                 BlockLayer.Show("BlockLayer2");
                 AudioManager.Instance.PlaySoundEffect("rub", 1f, 1.3f);
+            }
+            else
+            {
+                return;
             }
             isPlaying = true;
             //	医生缝眼动画

@@ -422,8 +422,8 @@ namespace Level3
             Bone2D.Slot displaySlot = currentTarget.GetComponentInParent<Bone2D.Slot>();
 
             var touchTool = tool.GetComponent<TouchTool>();
-            // Adds a listener on each hover, so a later target also fires earlier listeners with
-            // their own captured slot and counter.
+            // The listener of an earlier target is dropped, so each tap runs this target's alone.
+            touchTool.OnTouchDown.RemoveAllListeners();
             touchTool.OnTouchDown.AddListener(() =>
             {
                 touchTool.SetTouchEnable(false);

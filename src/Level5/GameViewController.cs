@@ -126,7 +126,8 @@ namespace Level5
             var touchTool = tool.GetComponentInChildren<TouchTool>();
             // The listener captures arm, animIndex and this call's touchTool, so each tap
             // continues the same three-step sequence; touch stays off until the move tween
-            // finishes.
+            // finishes. The listener of an earlier target is dropped first.
+            touchTool.OnTouchDown.RemoveAllListeners();
             touchTool.OnTouchDown.AddListener(() =>
             {
                 LevelPageManager.Instance.uiController.HideHandClickTip();
