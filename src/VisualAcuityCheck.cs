@@ -73,11 +73,11 @@ public class VisualAcuityCheck : MonoBehaviour
 
     private void ChangeQestion()
     {
-        int newIndex = UnityEngine.Random.Range(0, _orders.Count - 1);
+        int newIndex = UnityEngine.Random.Range(0, _orders.Count);
         int childIndex = _orders[newIndex];
         _orders.RemoveAt(newIndex);
 
-        Image img = _questionParent.GetChild(UnityEngine.Random.Range(0, _questionParent.childCount - 1)).GetComponent<Image>();
+        Image img = _questionParent.GetChild(childIndex).GetComponent<Image>();
 
         Action doAction = () => {
             // Loops between the image's colour and white with no end. Only DOKill in OnAnswerRight

@@ -23,6 +23,8 @@ namespace Tests
             Assert.Contains("log: Show popup: PresentPopup", output);
             Assert.Equal(2, UnlockManager.instance.GetUnlockMapLevel());
             Assert.Equal(3, GameObject.Find("GameView/container/mom/slots/eye3").GetComponent<Bone2D.Slot>().displayIndex);
+            // Mom stands where the drawer step put her, in line with her background.
+            Assert.Equal(-0.64f, GameObject.Find("GameView/container/mom").transform.localPosition.y, 3);
             Assert.Equal(0, EngineLoop.ErrorCount);
         }
     }

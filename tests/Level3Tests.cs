@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using BaseFrame;
@@ -27,9 +28,10 @@ namespace Tests
 
         // ---- the three checks of the eye-check popup, as Level 3 opens it ----
 
-        static MonoBehaviour[] OpenChecks()
+        static MonoBehaviour[] OpenChecks(int seed = 1)
         {
             Play.Start("Level3", mapLevel: 3);
+            UnityEngine.Random.InitState(seed);
             var popup = GameObject.Find("GameView").GetComponent<Level3.GameViewController>().eyeCheckPopup;
             popup.gameObject.SetActive(true);
             Play.Commands("wait 1.5");
@@ -48,10 +50,11 @@ namespace Tests
                 return check.GetComponentInChildren<DisplaySpriteFrames>().displayIndex;
             }
 
-            var flashing = check.transform.Find("BG/Question").GetComponentsInChildren<Image>()
-                .Single(i => i.color.r > 0);
-            return (int)flashing.GetComponent<VisualLetterE>().dir;
+            return (int)Flashing(check).GetComponent<VisualLetterE>().dir;
         }
+
+        static Image Flashing(MonoBehaviour check) =>
+            check.transform.Find("BG/Question").GetComponentsInChildren<Image>().Single(i => i.color.r > 0);
 
         static string Click(MonoBehaviour check, int answer) =>
             Play.Commands("click Canvas/eyeCheckPopup/" + check.name + (check is VisualAcuityCheck ? "/BG/A/" : "/A/")
@@ -94,6 +97,34 @@ namespace Tests
                 AnswerRight(check, 2);
                 Play.Commands("wait 2.5");
             }
+        }
+
+        [Fact]
+        public void TheLettersOfOneVisualAcuityCheckAreAllDifferentAndAnyCanBeAsked()
+        {
+            var everAsked = new HashSet<string>();
+            for (int seed = 1; seed <= 10; seed++)
+            {
+                var checks = OpenChecks(seed);
+                for (int c = 0; c < 2; c++)
+                {
+                    AnswerRight(checks[c], 3);
+                    Play.Commands("wait 2.5");
+                }
+
+                var check = checks[2];
+                var asked = new List<string>();
+                for (int i = 0; i < 3; i++)
+                {
+                    asked.Add(Flashing(check).name);
+                    AnswerRight(check, 1);
+                }
+
+                Assert.Equal(3, asked.Distinct().Count());
+                everAsked.UnionWith(asked);
+            }
+
+            Assert.Contains("E9", everAsked);
         }
 
         [Fact]

@@ -916,8 +916,7 @@ namespace Level1
             container.Find("Eye").gameObject.SetActive(false);
             // clip is set in OnTool3Hover, so that step must have run before this one.
             clip.gameObject.SetActive(false);
-            // This shift is added again on every call, so the routine assumes it runs only once.
-            Mom.localPosition += new Vector3(0,-0.64f,0);
+            Mom.localPosition = new Vector3(0,-0.64f,0);
             Mom.localScale = Vector3.one * 1.136f;
             Mom.gameObject.SetActive(true);
             Mom.GetComponent<Armature>().PlayAnimation("11stabdby_zb_human",0.5f);
