@@ -24,7 +24,7 @@ public class EyeLensCheck : MonoBehaviour {
         // When set, replaces the inspector value of CurLensIndex at Start.
         if (IsRandomIndex)
         {
-            int index = Random.Range(0, 5);
+            int index = Random.Range(0, 6);
             CurLensIndex = (LensIndex)index;
         }
 	}

@@ -42,6 +42,7 @@ public class GestureCheck : MonoBehaviour
         {
             //游戏结束
             OnGameDone();
+            return;
         }
         ShowGesture();
     }

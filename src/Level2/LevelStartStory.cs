@@ -69,6 +69,9 @@ namespace Level2
                         circleCollider.isTrigger = true;
                         var spriteTouch = touchGo.AddComponent<SpriteTouch>();
                         spriteTouch.layerMask = 1;
+                        _interactionGo.Add(timeline.interaction, touchGo);
+                        touchGo.SetActive(false);
+                        spriteTouch.onClick.AddListener(() => { OnInteraction(spriteTouch); });
                     }
                     else
                     {

@@ -65,8 +65,7 @@ namespace Level3
                     var g = GameObject.Find(data.interaction);
                     // A missing object gets a placeholder with a trigger CircleCollider2D and a
                     // SpriteTouch under this story, for copying into the scene in the editor. The
-                    // placeholder is not registered in _interactionGo and not wired to
-                    // OnInteraction.
+                    // placeholder is registered and wired like a found object.
                     if (g == null)
                     {
                         Debug.LogError("缺少交互对象: " + data.interaction);
@@ -79,6 +78,9 @@ namespace Level3
                         c.isTrigger = true;
                         var touch = go.AddComponent<SpriteTouch>();
                         touch.layerMask = 1;
+                        _interactionGo.Add(data.interaction, go);
+                        go.SetActive(false);
+                        touch.onClick.AddListener(() => { OnInteraction(touch); });
                     }
                     else
                     {

@@ -59,8 +59,7 @@ namespace Level3
                 {
                     var g = GameObject.Find(data.interaction);
                     // A missing object gets a placeholder for copying into the scene in the
-                    // editor. It is not registered in _interactionGo and not wired to
-                    // OnInteraction.
+                    // editor. It is registered and wired like a found object.
                     if(g == null)
                     {
                         Debug.LogError("缺少交互对象: " + data.interaction);
@@ -73,6 +72,9 @@ namespace Level3
                         c.isTrigger = true;
                         var touch = go.AddComponent<SpriteTouch>();
                         touch.layerMask = 1;
+                        _interactionGo.Add(data.interaction, go);
+                        go.SetActive(false);
+                        touch.onClick.AddListener(() => { OnInteraction(touch); });
                     }
                     else
                     {

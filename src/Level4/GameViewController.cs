@@ -137,21 +137,24 @@ namespace Level4
         }
 
         /// <summary>
-        /// isPlaying keeps the loop from restarting on every hover frame; a handler is added on
-        /// each call, so several stop handlers can pile up on one drag.
+        /// isPlaying keeps the loop from restarting on every hover frame; the loop's one stop
+        /// handler runs on the tool's next return and then removes itself.
         /// </summary>
         void PlayLoopSound(CollisionTriggerTool tool, string path)
         {
             if (!isPlaying)
             {
                 AudioManager.Instance.PlayMusic(path, 1f, true, false);
+                System.Action<UGUIDrag> stop = null;
+                stop = (obj) =>
+                {
+                    tool.drager.OnTweenOverAction -= stop;
+                    AudioManager.Instance.StopMusicByPath(path);
+                    isPlaying = false;
+                };
+                tool.drager.OnTweenOverAction += stop;
             }
             isPlaying = true;
-            tool.drager.OnTweenOverAction += (obj) =>
-            {
-                AudioManager.Instance.StopMusicByPath(path);
-                isPlaying = false;
-            };
         }
 
         public void OnTool1Hover(CollisionTriggerTool tool)
@@ -231,15 +234,18 @@ namespace Level4
             Transform currentTarget = tool.currentCollider.transform;
             currentTarget.Find("Arrow").gameObject.SetActive(false);
             _woundplast = tool.GetComponent<Image>();
-            // This handler is added on every hover, so it can run several times per return, each
-            // time restoring the chosen sprite and scaling to 1.5.
-            tool.drager.OnTweenOverAction += (UGUIDrag obj) =>
+            // This handler runs on the next return only, restoring the chosen sprite and scaling
+            // to 1.5.
+            System.Action<UGUIDrag> onBack = null;
+            onBack = (UGUIDrag obj) =>
                 {
+                    tool.drager.OnTweenOverAction -= onBack;
                     tool.SetDragEnable(true);
                     _woundplast.sprite = woundPlast;
                     _woundplast.transform.GetChild(0).GetComponent<Image>().sprite = woundPlast;
                     tool.transform.DOScale(Vector3.one * 1.5f, 0.5f);
                 };
+            tool.drager.OnTweenOverAction += onBack;
 
             // The first drop opens the plaster choice bar and sends the tool back; only after
             // OnWoundPlastConfirmed sets isChoosed does a drop apply a plaster.
@@ -433,15 +439,18 @@ namespace Level4
             // 特效药
             Transform currentTarget = tool.currentCollider.transform;
             currentTarget.Find("Arrow").gameObject.SetActive(false);
-            tool.drager.OnTweenOverAction += (UGUIDrag obj) =>
+            System.Action<UGUIDrag> onBack = null;
+            onBack = (UGUIDrag obj) =>
                 {
-                    // The medicine tool is re-enabled after each return until it has been used on
-                    // two targets.
+                    // The medicine tool is re-enabled after its next return until it has been
+                    // used on two targets.
+                    tool.drager.OnTweenOverAction -= onBack;
                     if (activeNum < 2)
                     {
                         tool.SetDragEnable(true);
                     }
                 };
+            tool.drager.OnTweenOverAction += onBack;
             tool.SetDragEnable(false);
             Bone2D.Armature medicine = tool.GetComponentInChildren<Bone2D.Armature>();
             AudioManager.Instance.PlaySoundEffect("drop", 1f, 0.7f);

@@ -42,8 +42,8 @@ namespace Level4
             foreach (var d in _datas)
             {
                 // Each line naming an interaction needs a scene object of that name; a missing one
-                // is created with a trigger collider and SpriteTouch but is not registered, so a
-                // later lookup of that name in _interactionGo throws.
+                // is created with a trigger collider and SpriteTouch, and registered like a found
+                // one.
                 if (d.interaction != string.Empty)
                 {
                     var go = GameObject.Find(d.interaction);
@@ -59,6 +59,9 @@ namespace Level4
                         c.isTrigger = true;
                         var st = go1.AddComponent<SpriteTouch>();
                         st.layerMask = 1;
+                        _interactionGo.Add(d.interaction, go1);
+                        go1.SetActive(false);
+                        st.onClick.AddListener(() => { OnInteraction(st); });
                     }
                     else
                     {

@@ -45,8 +45,7 @@ namespace Level4
 						Debug.LogError("缺少交互对象: " + temp.interaction);
 						Debug.LogError("已经创建好，编辑器状态下复制保存即可！ ");
 
-						// This created object is not added to _interactionGo, and no click
-						// listener is attached to it.
+						// The created object is registered and wired like a found one.
 						GameObject newGO = new GameObject();
 						newGO.transform.SetParent(transform);
 						newGO.name = temp.interaction;
@@ -55,6 +54,9 @@ namespace Level4
 						collider.isTrigger = true;
 						SpriteTouch touch = newGO.AddComponent<SpriteTouch>();
 						touch.layerMask = 1;
+						_interactionGo.Add(temp.interaction, newGO);
+						newGO.SetActive(false);
+						touch.onClick.AddListener(() => { OnInteraction(touch); });
 					}
 					else
 					{
