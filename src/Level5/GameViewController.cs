@@ -9,23 +9,23 @@ namespace Level5
 {
     public class GameViewController : BaseView
     {
-        [HeaderAttribute("是否按顺序使用工具")]
+        [Header("是否按顺序使用工具")]
         public bool useToolInOrder;
         private CollisionTriggerTool mTool;
-        [SpaceAttribute()] public List<UIToolCompleteCheck> tools = new List<UIToolCompleteCheck>();
+        [Space] public List<UIToolCompleteCheck> tools = new List<UIToolCompleteCheck>();
         private Transform eyeInside;
         private Transform eyeOutside;
 
-        [SpaceAttribute()] public Transform container;
-        [SpaceAttribute()] public LevelStartStory startStory;
+        [Space] public Transform container;
+        [Space] public LevelStartStory startStory;
         public LevelFinishStory finishStory;
         private Sprite scalpeSprite;
-        private UITouchScale ts;
+        private UITouchScale touchScale;
         private TouchTool touchTool;
         private int colliderNum = 0;
         private bool isPlaying;
         private bool couldTouch = true;
-        [SpaceAttribute()] public Armature mainArmature;
+        [Space] public Armature mainArmature;
         private int eyeSpriteIndex;
         private string eyeSpriteName = string.Empty;
 
@@ -42,8 +42,8 @@ namespace Level5
             // the tool order.
             foreach (Transform child in LevelPageManager.Instance.uiController.bottomPlatesParent)
             {
-                var tmp = child.GetComponentsInChildren<UIToolCompleteCheck>();
-                foreach (var t in tmp)
+                var checks = child.GetComponentsInChildren<UIToolCompleteCheck>();
+                foreach (var t in checks)
                 {
                     tools.Add(t);
                 }
@@ -58,7 +58,7 @@ namespace Level5
             // story ends; each call to ShowStory adds another handler.
             startStory.OnStoryEnd += () =>
             {
-                this.tools[0].touchEnable = true;
+                tools[0].touchEnable = true;
                 callBack();
                 ShowMainArmature();
             };
@@ -71,7 +71,7 @@ namespace Level5
 
         #region zoom
 
-        [SpaceAttribute()] public Transform EyeIconFolder;
+        [Space] public Transform EyeIconFolder;
 
         public void ZoomInBody()
         {
@@ -152,7 +152,7 @@ namespace Level5
                         {
                             tool.drager.OnTweenOverAction += o =>
                             {
-                                this.SetToolDone(tool.gameObject);
+                                SetToolDone(tool.gameObject);
                             };
                         }
 
@@ -191,13 +191,13 @@ namespace Level5
         {
             // Touch on the scalpel is enabled and the tap hint shown 1.1 seconds after confirming,
             // while the scale effect starts right away.
-            this.StartCoroutine(DelayCallBack(1.1f, () =>
+            StartCoroutine(DelayCallBack(1.1f, () =>
             {
                 touchTool.transform.GetComponent<Image>().raycastTarget = true;
                 LevelPageManager.Instance.uiController.ShowHandClickTip(mTool.transform.GetChild(1).position +
                                                                         new Vector3(1f, -0.1f, 0));
             }));
-            ts.enabled = true;
+            touchScale.enabled = true;
             mTool.GetComponent<Image>().sprite = scalpeSprite;
         }
 
@@ -215,7 +215,7 @@ namespace Level5
             });
             touchTool = tool.GetComponentInChildren<TouchTool>();
             touchTool.transform.GetComponent<Image>().raycastTarget = false;
-            ts = touchTool.transform.GetComponent<UITouchScale>();
+            touchScale = touchTool.transform.GetComponent<UITouchScale>();
             touchTool.OnTouchDown.AddListener(() =>
             {
                 // The scissors sound plays only on the first touch; isPlaying stays true until the
@@ -229,7 +229,7 @@ namespace Level5
                 LevelPageManager.Instance.uiController.HideHandClickTip();
                 tool.transform.DOMove(finishPos.position, 1f).OnComplete(() =>
                 {
-                    ts.enabled = false;
+                    touchScale.enabled = false;
                     tool.drager.BackPosition();
                     mainArmature.PlayAnimation("2move_eyeball", () =>
                     {
@@ -289,7 +289,7 @@ namespace Level5
         /// <param name="tool"></param>
         public void OnTool4Hover(CollisionTriggerTool tool)
         {
-            this.mTool = tool;
+            mTool = tool;
             var currentTarget = tool.currentCollider.transform;
             currentTarget.Find("Arrow").gameObject.SetActive(false);
             var arm = tool.GetComponentInChildren<Armature>();
@@ -398,10 +398,9 @@ namespace Level5
             eyeOutside.Find("slots/liquid_up_1").GetComponent<Slot>().displayIndex = eyeSpriteIndex;
             eyeOutside.Find("slots/1").GetComponent<Slot>().displayIndex = eyeSpriteIndex;
             eyeOutside.Find("slots/pupil2").GetComponent<Slot>().displayIndex = eyeSpriteIndex;
-            this.StartCoroutine(DelayCallBack(1f, () =>
+            StartCoroutine(DelayCallBack(1f, () =>
             {
-                Transform eye = null;
-                eye = container.Find("eye");
+                Transform eye = container.Find("eye");
 
                 AudioManager.Instance.PlaySoundEffect("UI/fly");
                 eye.transform.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack);
@@ -415,15 +414,15 @@ namespace Level5
 
         private void MoveEyeCallBack()
         {
-            this.StartCoroutine(EyePupilChangeDelay());
+            StartCoroutine(EyePupilChangeDelay());
             BlockLayer.Remove();
             SetToolDone(tools[4].gameObject);
         }
 
         private IEnumerator EyePupilChangeDelay()
         {
-            this.eyeInside.gameObject.SetActive(false);
-            this.mainArmature.transform.gameObject.SetActive(true);
+            eyeInside.gameObject.SetActive(false);
+            mainArmature.gameObject.SetActive(true);
             mainArmature.PlayAnimation("2standby_noeyeball", 0.2f);
             var pupil = container.Find("eye/slots/pupil2");
             pupil.GetComponent<Slot>().displayIndex = eyeSpriteIndex;
@@ -491,12 +490,12 @@ namespace Level5
                 {
                     mEye.transform.DOMove(EyePlate.position + new Vector3(0, -0.6f), 0.5f)
                         .OnComplete(() => { mEye.GetChild(1).gameObject.SetActive(true); });
-                    this.StartCoroutine(EyeMoveCoroutine());
+                    StartCoroutine(EyeMoveCoroutine());
                 });
             });
         }
 
-        [SpaceAttribute()] public Transform EyePlate;
+        [Space] public Transform EyePlate;
 
         IEnumerator EyeMoveCoroutine()
         {
@@ -549,7 +548,7 @@ namespace Level5
                     {
                         tool.drager.OnTweenOverAction += o =>
                         {
-                            this.SetToolDone(tool.gameObject);
+                            SetToolDone(tool.gameObject);
                         };
                         tool.drager.BackPosition();
                         LevelPageManager.Instance.quanpingsmallParticle.transform.position =
@@ -607,7 +606,7 @@ namespace Level5
                     mTool.drager.BackPosition();
                     // The coroutine called SetTool7Done marks tools[7] as done, which is the
                     // eighth tool in the list.
-                    this.StartCoroutine(SetTool7Done(currentTarget));
+                    StartCoroutine(SetTool7Done(currentTarget));
                     isPlaying = false;
                 }, 0.3f);
             }).SetRelative();
@@ -621,7 +620,7 @@ namespace Level5
                 currentTarget.position;
             LevelPageManager.Instance.quanpingsmallParticle.Play();
             AudioManager.Instance.PlaySoundEffect("UI/shiny");
-            this.SetToolDone(tools[7].gameObject);
+            SetToolDone(tools[7].gameObject);
         }
 
         #endregion
@@ -637,9 +636,9 @@ namespace Level5
         /// <param name="tool"></param>
         public void OnTool9Hover(CollisionTriggerTool tool)
         {
-            this.mTool = tool;
-            this.arm = tool.GetComponentInChildren<Armature>();
-            this.spray = tool.transform.GetComponentInChildren<ParticleSystem>();
+            mTool = tool;
+            arm = tool.GetComponentInChildren<Armature>();
+            spray = tool.transform.GetComponentInChildren<ParticleSystem>();
             position = tool.currentCollider.transform.position - tool.drager.triggerPos.transform.position;
             var currentTarget = tool.currentCollider.transform;
             currentTarget.Find("Arrow").gameObject.SetActive(false);
@@ -658,11 +657,11 @@ namespace Level5
                 isPlaying = true;
                 spray.Play();
                 arm.PlayAnimation("3use", 0.3f);
-                this.StartCoroutine(DelayCallBack(2.7f, () =>
+                StartCoroutine(DelayCallBack(2.7f, () =>
                 {
                     spray.Stop();
                     mTool.drager.BackPosition();
-                    this.StartCoroutine(EyeCuredCallBack(currentTarget));
+                    StartCoroutine(EyeCuredCallBack(currentTarget));
                 }));
             }).SetRelative();
         }
@@ -674,7 +673,7 @@ namespace Level5
                 currentTarget.position;
             LevelPageManager.Instance.quanpingsmallParticle.Play();
             AudioManager.Instance.PlaySoundEffect("UI/shiny");
-            this.SetToolDone(tools[8].gameObject);
+            SetToolDone(tools[8].gameObject);
             // The armature returns in its healed pose 1.5 seconds after the tool is marked done,
             // giving SetToolDone's 0.2 second step time to finish first.
             yield return new WaitForSeconds(1.5f);
@@ -687,10 +686,10 @@ namespace Level5
 
         private void SetToolDone(GameObject t)
         {
-            // Random.Range with int bounds excludes the upper bound, so i is 0 or 1 and the random
-            // voice line plays about half the time.
-            var i = Random.Range(0, 2);
-            if (i == 0)
+            // Random.Range with int bounds excludes the upper bound, so soundIndex is 0 or 1 and the
+            // random voice line plays about half the time.
+            var soundIndex = Random.Range(0, 2);
+            if (soundIndex == 0)
             {
                 LevelPageManager.Instance.PlayRandomSoundImmediately();
             }
@@ -710,7 +709,7 @@ namespace Level5
             // OnComplete is sent and the count taken only after 0.2 seconds; the raycast target
             // stays off during that gap so the tool cannot be grabbed again before it is marked
             // complete.
-            this.StartCoroutine(DelayCallBack(0.2f, () =>
+            StartCoroutine(DelayCallBack(0.2f, () =>
             {
                 t.SendMessage("OnComplete");
                 if (image)
@@ -740,7 +739,7 @@ namespace Level5
                 // unlocking another tool, so tools[completeNum] is never read past the end here.
                 if (tools.Count == completeNum)
                 {
-                    this.StartCoroutine(StartFinishStory());
+                    StartCoroutine(StartFinishStory());
                 }
                 else if (useToolInOrder)
                 {
@@ -758,7 +757,7 @@ namespace Level5
             EyeCheck.gameObject.SetActive(true);
         }
 
-        [SpaceAttribute()] public Transform EyeCheck;
+        [Space] public Transform EyeCheck;
 
         public void OnGameDone()
         {
