@@ -56,10 +56,9 @@ public class LensCheckStart : MonoBehaviour
         mTool = tool;
         Transform currentTarget = tool.currentCollider.transform;
         targetLens = currentTarget.parent.GetComponent<EyeLensCheck>();
-        Transform curGlass = null;
         // Depends on OnLensDragStartEvent having set curLens first; the lens index is also the
         // child index of the matching glass under the target's parent.
-        curGlass = currentTarget.parent.GetChild((int)curLens.CurLensIndex);
+        Transform curGlass = currentTarget.parent.GetChild((int)curLens.CurLensIndex);
         LevelPageManager.Instance.uiController.HideHandClickTip();
 
         tool.transform.DOScale(Vector3.zero, 0.2f);

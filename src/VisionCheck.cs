@@ -159,7 +159,7 @@ public class VisionCheck : MonoBehaviour
                        , Color.white, 1f).OnComplete(() =>
                    {
                        tag1.DOMoveY(0.2f, 3f).SetLoops(200, LoopType.Yoyo);
-                       tag2.DOMoveY(0.2f, 3f).SetLoops(200, LoopType.Yoyo); ;
+                       tag2.DOMoveY(0.2f, 3f).SetLoops(200, LoopType.Yoyo);
 
                    });
             });

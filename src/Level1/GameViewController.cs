@@ -353,7 +353,6 @@ namespace Level1
 
         public void OnTool3Hover(CollisionTriggerTool tool)
         {
-            var t = tool.currentCollider.transform;
             clip = container.Find("mom/clips");
             tool.SetDragEnable(false);
             tool.drager.BackPosition();
@@ -426,7 +425,7 @@ namespace Level1
             // Starting from alpha 1, the step finishes after about 98 ticks, once alpha is 0.02 or
             // less, and alpha is then snapped to 0.
             color.a -= 0.01f;
-            float targetValue = (1-color.a) / 1; 
+            float targetValue = 1 - color.a;
             Messenger.DispatchEvent("event_set_progress_indicator_progress",tool.name,targetValue);
             if (color.a <= 0.02f)
             {
@@ -631,8 +630,7 @@ namespace Level1
             BlockLayer.Show("BlockLayer2");
             StartCoroutine(DelayCallBack(1.5f, () =>
             {
-                Transform eye = null;
-                eye = container.Find("eye");
+                Transform eye = container.Find("eye");
                 AudioManager.Instance.PlaySoundEffect("UI/fly");
                 eye.transform.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBounce).OnComplete(
                     () =>

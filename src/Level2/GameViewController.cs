@@ -321,9 +321,8 @@ namespace Level2
             // full. The same value is sent to the progress bar for this tool.
             showColor.a += 0.010f;
             targetLine.color = showColor;
-            var value = showColor.a / 1.00f;
             //进度条显示
-            Messenger.DispatchEvent<string, float>("event_set_progress_indicator_progress", tool.name, value);
+            Messenger.DispatchEvent<string, float>("event_set_progress_indicator_progress", tool.name, showColor.a);
             // The test is strictly greater than 1, so the step finishes only on the tick after
             // alpha reaches 1.
             if (showColor.a > 1)
@@ -425,8 +424,7 @@ namespace Level2
             tool.SetDragEnable(false);
             var currentTarget = tool.currentCollider.transform;
             //移除箭头
-            Transform cur = currentTarget;
-            cur.Find("Arrow").gameObject.SetActive(false);
+            currentTarget.Find("Arrow").gameObject.SetActive(false);
 
             Armature anim = tool.GetComponentInChildren<Armature>();
             // isPlaying is shared with the scalpel step, which clears it when that step ends; here
@@ -610,7 +608,7 @@ namespace Level2
                 // Every third completed tool advances the bottom plate, e.g. completing the third,
                 // sixth or ninth tool calls ShowNextPlate. A count of zero also satisfies this
                 // test.
-                if ((completeCount) % 3 == 0)
+                if (completeCount % 3 == 0)
                 {
                     //匹配某个删除进度条响应事件
                     LevelPageManager.Instance.uiController.ShowNextPlate();
@@ -623,8 +621,7 @@ namespace Level2
                     {
                         // With ordered use, completeCount doubles as the index of the next tool to
                         // unlock, so the tools list order must match the intended treatment order.
-                        var tool2 = tools[completeCount];
-                        tool2.SetTouchEnable(true);
+                        tools[completeCount].SetTouchEnable(true);
                     }
                 }
 

@@ -296,7 +296,7 @@ namespace Level3
             // Each hover tick adds 0.01, so a target needs 100 ticks to fill. The value is never
             // reset, so progress survives leaving and returning to the target.
             handle.userFloat += 0.01f;
-            var progress = handle.userFloat / 1f;
+            var progress = handle.userFloat;
 
             // The indicator key joins the tool and target names so each target keeps its own bar.
             Messenger.DispatchEvent<string>("event_show_progress_indicator", tool.name + currentTarget.name);
@@ -597,10 +597,10 @@ namespace Level3
                 LevelPageManager.Instance.PlayRandomSoundImmediately();
             }
 
-            var touchTool = t.GetComponent<CollisionTriggerTool>();
-            if (touchTool)
+            var tool = t.GetComponent<CollisionTriggerTool>();
+            if (tool)
             {
-                touchTool.SetDragEnable(false);
+                tool.SetDragEnable(false);
             }
 
             Image image = t.GetComponent<Image>();

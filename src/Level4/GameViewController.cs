@@ -13,7 +13,7 @@ namespace Level4
     /// </summary>
     public class GameViewController : BaseView
     {
-        [SpaceAttribute]
+        [Space]
         public Transform container;
         public Transform bg;
 
@@ -42,7 +42,7 @@ namespace Level4
         Sprite woundPlast;
         int woundNum = 0;
         int childIndex = 0;
-        Image _woundplast;
+        Image _woundplastImage;
         int massagerNum = 0;
         int showerNum = 0;
         int activeNum = 0;
@@ -59,7 +59,7 @@ namespace Level4
 
         public void ShowStory(System.Action callBack)
         {
-            AudioManager.Instance.PlaySoundEffect("UI/RopeSwing", 1f); ;
+            AudioManager.Instance.PlaySoundEffect("UI/RopeSwing", 1f);
             startStory.StartStory();
             // Handler is added after StartStory, so a story that ends synchronously would miss it;
             // each call adds another handler.
@@ -166,7 +166,7 @@ namespace Level4
             // Each hover frame adds 0.01, so a target needs about 100 hover frames to reach
             // percent 1 and fade its slot fully out.
             ht.userFloat += 0.01f;
-            float percent = ht.userFloat / 1f;
+            float percent = ht.userFloat;
             Messenger.DispatchEvent("event_show_progress_indicator", tool.name + currentTarget.name);
             Messenger.DispatchEvent("event_set_progress_indicator_progress", tool.name + currentTarget.name, percent);
 
@@ -204,7 +204,7 @@ namespace Level4
             Transform currentTarget = tool.currentCollider.transform;
             HandleTarget ht = currentTarget.GetComponent<HandleTarget>();
             ht.userFloat += 0.01f;
-            float percent = ht.userFloat / 1f;
+            float percent = ht.userFloat;
             SpriteRenderer sr = currentTarget.parent.Find("swap").GetComponent<SpriteRenderer>();
             Color color = sr.color;
             color.a = 1f - percent;
@@ -233,7 +233,7 @@ namespace Level4
         {
             Transform currentTarget = tool.currentCollider.transform;
             currentTarget.Find("Arrow").gameObject.SetActive(false);
-            _woundplast = tool.GetComponent<Image>();
+            _woundplastImage = tool.GetComponent<Image>();
             // This handler runs on the next return only, restoring the chosen sprite and scaling
             // to 1.5.
             System.Action<UGUIDrag> onBack = null;
@@ -241,8 +241,8 @@ namespace Level4
                 {
                     tool.drager.OnTweenOverAction -= onBack;
                     tool.SetDragEnable(true);
-                    _woundplast.sprite = woundPlast;
-                    _woundplast.transform.GetChild(0).GetComponent<Image>().sprite = woundPlast;
+                    _woundplastImage.sprite = woundPlast;
+                    _woundplastImage.transform.GetChild(0).GetComponent<Image>().sprite = woundPlast;
                     tool.transform.DOScale(Vector3.one * 1.5f, 0.5f);
                 };
             tool.drager.OnTweenOverAction += onBack;
@@ -315,8 +315,8 @@ namespace Level4
         public void OnWoundPlastConfirmed()
         {
             isChoosed = true;
-            _woundplast.sprite = woundPlast;
-            _woundplast.transform.GetChild(0).GetComponent<Image>().sprite = woundPlast;
+            _woundplastImage.sprite = woundPlast;
+            _woundplastImage.transform.GetChild(0).GetComponent<Image>().sprite = woundPlast;
         }
 
         public void WoundplastMoveEvent(Transform trans)
@@ -352,7 +352,7 @@ namespace Level4
             currentTarget.Find("Arrow").gameObject.SetActive(false);
             HandleTarget ht = currentTarget.GetComponent<HandleTarget>();
             ht.userFloat += 0.01f;
-            float percent = ht.userFloat / 1f;
+            float percent = ht.userFloat;
             Bone2D.Slot slot = currentTarget.parent.GetComponent<Bone2D.Slot>();
             Color color = slot.color;
             color.a = 1f - percent;
@@ -391,7 +391,7 @@ namespace Level4
             HandleTarget ht = currentTarget.GetComponent<HandleTarget>();
             // Eye rinse advances three times faster: 0.03 per frame, about 34 frames per target.
             ht.userFloat += 0.03f;
-            float percent = ht.userFloat / 1f;
+            float percent = ht.userFloat;
 
             Bone2D.Slot slot = currentTarget.parent.GetComponent<Bone2D.Slot>();
             Color color = slot.color;
@@ -480,8 +480,8 @@ namespace Level4
         private void SetToolDone(GameObject t)
         {
             // Range(0, 2) yields 0 or 1, so the random cheer plays on about half of completions.
-            var cdapVoice = UnityEngine.Random.Range(0, 2);
-            if (cdapVoice == 0)
+            var soundIndex = UnityEngine.Random.Range(0, 2);
+            if (soundIndex == 0)
             {
                 LevelPageManager.Instance.PlayRandomSoundImmediately();
             }
