@@ -139,7 +139,7 @@ namespace Level1
             var data = _datas[0];
             _datas.RemoveAt(0);
             // dir is false only for Direction.Right; every other direction gives true.
-            bool dir = _direction[0] == Direction.Right ? false : true;
+            bool dir = _direction[0] != Direction.Right;
             _direction.RemoveAt(0);
 
             // 动画

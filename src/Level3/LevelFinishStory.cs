@@ -138,7 +138,7 @@ namespace Level3
             var data = _datas[0];
             _datas.RemoveAt(0);
             // Any direction other than Left counts as right (true).
-            var dir = _direction[0] == Direction.Left ? false : true;
+            var dir = _direction[0] != Direction.Left;
             _direction.RemoveAt(0);
 
             // The animation starts before the voice, so the speaking role is visible when the line

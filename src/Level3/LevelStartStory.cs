@@ -132,7 +132,7 @@ namespace Level3
             var data = _datas[0];
             _datas.RemoveAt(0);
             // Any direction other than Left counts as right (true).
-            var dir = _direction[0] == Direction.Left ? false : true;
+            var dir = _direction[0] != Direction.Left;
             _direction.RemoveAt(0);
 
             CheckRoleAnimation(data);

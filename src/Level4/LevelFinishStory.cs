@@ -51,16 +51,16 @@ namespace Level4
                     {
                         Debug.LogError("缺少交互对象: " + d.interaction);
                         Debug.LogError("已经创建好，编辑器状态下复制保存即可！ ");
-                        GameObject go1 = new GameObject();
-                        go1.transform.SetParent(transform);
-                        go1.name = d.interaction;
-                        go1.transform.localScale = Vector3.one;
-                        var c = go1.AddComponent<CircleCollider2D>();
+                        GameObject newGO = new GameObject();
+                        newGO.transform.SetParent(transform);
+                        newGO.name = d.interaction;
+                        newGO.transform.localScale = Vector3.one;
+                        var c = newGO.AddComponent<CircleCollider2D>();
                         c.isTrigger = true;
-                        var st = go1.AddComponent<SpriteTouch>();
+                        var st = newGO.AddComponent<SpriteTouch>();
                         st.layerMask = 1;
-                        _interactionGo.Add(d.interaction, go1);
-                        go1.SetActive(false);
+                        _interactionGo.Add(d.interaction, newGO);
+                        newGO.SetActive(false);
                         st.onClick.AddListener(() => { OnInteraction(st); });
                     }
                     else
@@ -118,7 +118,7 @@ namespace Level4
             SoundTimeLinePlayer.TimeLineData data = _datas[0];
             _datas.RemoveAt(0);
             // _direction is consumed in step with _datas, so both lists must hold the same count.
-            bool dir = (_direction[0] == Direction.Left) ? false : true;
+            bool dir = _direction[0] != Direction.Left;
             _direction.RemoveAt(0);
             CheckRoleAnimation(data);
             foreach (var s in data.soundEffects)

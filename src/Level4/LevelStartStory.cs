@@ -121,9 +121,9 @@ namespace Level4
 
 			SoundTimeLinePlayer.TimeLineData data = _datas[0];
 			_datas.RemoveAt(0);
-			// A direction of 0 maps to false and anything else to true. _direction is consumed in
-			// step with _datas, so both lists must stay the same length.
-			bool dir = (_direction[0]) == 0 ? false : true;
+			// Left maps to false and anything else to true. _direction is consumed in step with
+			// _datas, so both lists must stay the same length.
+			bool dir = _direction[0] != Direction.Left;
 			_direction.RemoveAt(0);
 
 			CheckRoleAnimation(data);

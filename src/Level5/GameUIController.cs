@@ -75,7 +75,7 @@ namespace Level5
                             // The handler name is the group name with its last five characters
                             // removed. A group named TwoBowls plus five characters calls
                             // OnChangeTwoBowls. Names shorter than five characters throw.
-                            string methodName = "OnChange" + hl.name.Substring(0, (hl.name.Length - 5));
+                            string methodName = "OnChange" + hl.name.Substring(0, hl.name.Length - 5);
                             System.Type type = typeof(GameViewController);
                             // GetMethods lists only public methods, so the handler must be public.
                             // SendMessage passes the tapped icon's GameObject to it.
