@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's object model: Object (with Unity's null rules), GameObject,
 // Component, Behaviour, MonoBehaviour, Transform and RectTransform, with only the members this
-// project calls. Not Unity's code: written from the project's calls and DESIGN.md.
+// project calls. Not Unity's code: written from the project's calls.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 // Stand-in for the rest of the Unity engine that this project calls: Time, Random, Debug,
 // PlayerPrefs (in memory), Resources (blank named placeholders), audio, renderers, particles,
 // Animator, 2D colliders, the inspector attributes and SceneManager. Not Unity's code: written
-// from the project's calls and DESIGN.md.
+// from the project's calls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
